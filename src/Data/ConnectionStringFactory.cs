@@ -56,12 +56,11 @@ namespace Telnotra.Data
 		public static string SecureConnectionString(string connString)
 		{
 			// Credentials are masked in two passes, user first, then password. The value match
-			// runs to the next semicolon and swallows it, so "uid=sa;pwd=x" becomes
-			// "user=XXXXXpassword=XXXXX" with no separator between the keys.
-			string session = Regex.Replace(connString, @"(?<user>user\sid|user|uid)\s*=\s*(?<name>([^;]*)(?:$|;))",
+			// stops before the next semicolon, so "uid=sa;pwd=x" becomes "user=XXXXX;password=XXXXX".
+			string session = Regex.Replace(connString, @"(?<user>user\sid|user|uid)\s*=\s*(?<name>([^;]*)(?=$|;))",
 				"user=XXXXX", RegexOptions.IgnoreCase);
 
-			return (Regex.Replace(session, @"(?<pass>password|pwd)\s*=\s*(?<value>([^;]*)(?:$|;))",
+			return (Regex.Replace(session, @"(?<pass>password|pwd)\s*=\s*(?<value>([^;]*)(?=$|;))",
 				"password=XXXXX", RegexOptions.IgnoreCase));
 
 		}
@@ -73,10 +72,10 @@ namespace Telnotra.Data
 		{
 			string session = GetConnectionString(connStringName);
 
-			session = Regex.Replace(session, @"(?<user>user\sid|user|uid)\s*=\s*(?<name>([^;]*)(?:$|;))",
+			session = Regex.Replace(session, @"(?<user>user\sid|user|uid)\s*=\s*(?<name>([^;]*)(?=$|;))",
 				"user=XXXXX", RegexOptions.IgnoreCase);
 
-			return (Regex.Replace(session, @"(?<pass>password|pwd)\s*=\s*(?<value>([^;]*)(?:$|;))",
+			return (Regex.Replace(session, @"(?<pass>password|pwd)\s*=\s*(?<value>([^;]*)(?=$|;))",
 				"password=XXXXX", RegexOptions.IgnoreCase));
 		}
 		#endregion
