@@ -149,5 +149,18 @@ namespace Telnotra.Data.Tests
 
             Assert.Equal("SELECT * FROM PRUEBA_COMANDO WHERE ID = 3 AND NOMBRE = 'tres'", command.GetQuery());
         }
+
+        [Fact]
+        public void AReplacedParameterIsTheOneThatRuns()
+        {
+            Command command = Crear("SELECT @P_A + @P_B * 10");
+            command["P_A"] = 1;
+            command["P_B"] = 2;
+
+            command.AddParameter(SqlProviderFactory.CreateParameter("P_A", 5));
+
+            Assert.Equal(25m, command.GetDecimal(Name));
+            Assert.Equal(new object[] { 5, 2 }, command.GetValues());
+        }
     }
 }

@@ -144,15 +144,15 @@ namespace Telnotra.Data.Commands
 		/// <param name="param">Parámetro SQL</param>
 		public void AddParameter(DbParameter param)
 		{
-			// Replacing an existing name updates only the dictionary entry. The positional list
-			// keeps the old parameter, so GetQuery and GetParams still see it.
+			// Replacing an existing name puts the new parameter in the old one's place in both the
+			// dictionary and the positional list that GetQuery and GetParams read.
 			if (!_params.ContainsKey(param.ParameterName))
 			{
 				_params.Add(param);
 			}
 			else
 			{
-				_params[param.ParameterName] = param;
+				_params.Replace(param);
 			}
 		}
 

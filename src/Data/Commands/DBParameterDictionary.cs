@@ -7,8 +7,8 @@ namespace Telnotra.Data.Commands
 {
     /// <summary>
     /// Keeps parameters both by name and in insertion order. The ordered list is maintained only by
-    /// the Add(DbParameter) overload, so other base methods (Remove, indexer set) leave the two
-    /// views out of step.
+    /// the Add(DbParameter) overload and Replace, so other base methods (Remove, indexer set) leave
+    /// the two views out of step.
     /// </summary>
     public class DBParameterDictionary : Dictionary<string, DbParameter>
     {
@@ -52,6 +52,15 @@ namespace Telnotra.Data.Commands
             // the two views consistent.
             base.Add(param.ParameterName, param);
             _list.Add(param);
+        }
+
+        /// <summary>
+        /// Puts param in the place of the parameter of the same name, in both views.
+        /// </summary>
+        public void Replace(DbParameter param)
+        {
+            _list[_list.IndexOf(this[param.ParameterName])] = param;
+            base[param.ParameterName] = param;
         }
         #endregion
 
