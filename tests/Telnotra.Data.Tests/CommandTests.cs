@@ -41,16 +41,6 @@ namespace Telnotra.Data.Tests
             return (long)SqlHelper.ExecuteScalar(Name, CommandType.Text, "SELECT COUNT(*) FROM PRUEBA_COMANDO WHERE ID = " + id);
         }
 
-        public class Fila : IEntity
-        {
-            public string Nombre;
-
-            public void Extract(IDataReader reader)
-            {
-                Nombre = reader.GetString(0);
-            }
-        }
-
         [Fact]
         public void ExecuteFillsAnEntityFromTheFirstRowAndAListFromEveryRow()
         {

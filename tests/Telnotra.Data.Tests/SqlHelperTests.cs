@@ -27,16 +27,6 @@ namespace Telnotra.Data.Tests
                 SqlProviderFactory.CreateParameter("P_Id", id));
         }
 
-        public class Fila : IEntity
-        {
-            public string Nombre;
-
-            public void Extract(IDataReader reader)
-            {
-                Nombre = reader.GetString(0);
-            }
-        }
-
         [Fact]
         public void ExecuteNonQueryWritesWithParameters()
         {
