@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Data.Common;
 using System.Xml;
@@ -99,6 +100,9 @@ namespace Telnotra.Data.Tests
 
             Assert.Equal(2, dataSet.Tables["Ids"].Rows.Count);
             Assert.Equal("x", dataSet.Tables["Letras"].Rows[0]["LETRA"]);
+            TelnotraDataException exception = Assert.Throws<TelnotraDataException>(() => SqlHelper.FillDataset(Name,
+                CommandType.Text, "SELECT 1; SELECT 2", new DataSet(), new[] { "Uno", "" }));
+            Assert.IsType<ArgumentException>(exception.InnerException);
         }
 
         [Fact]
