@@ -1,7 +1,13 @@
 using System;
 using System.Data;
+using System.Threading;
+using System.Threading.Tasks;
 using Telnotra.Data.Commands;
+using Telnotra.Data.Wrappers;
 using Xunit;
+
+// One test forgets the shared catalog, which the other classes use.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Telnotra.Data.Tests
 {
@@ -15,6 +21,36 @@ namespace Telnotra.Data.Tests
                 "REPLACE INTO ZD_COMMANDS (name, grp, `sql`, version, type) VALUES (@P_Name, @P_Grp, @P_Sql, 2.5, 4)", 0,
                 SqlProviderFactory.CreateParameter("P_Name", name), SqlProviderFactory.CreateParameter("P_Grp", grupo),
                 SqlProviderFactory.CreateParameter("P_Sql", sql));
+        }
+
+        /// <summary>
+        /// Forgets the shared provider, as before the first use.
+        /// </summary>
+        private class Inicio : CommandsHelper
+        {
+            public static void Olvidar()
+            {
+                _Provider = null;
+            }
+        }
+
+        [Fact]
+        public void ACommandAskedForWhileTheGroupsLoadWaitsForThem()
+        {
+            Inicio.Olvidar();
+            using (ConnectionWrapper bloqueo = new ConnectionWrapper(Name))
+            {
+                // The lock keeps the first load waiting in the read of its group.
+                SqlHelper.ExecuteNonQuery(bloqueo, CommandType.Text, "LOCK TABLES ZD_COMMANDS WRITE");
+                Task carga = Task.Factory.StartNew(CommandsHelper.LoadProvider, TaskCreationOptions.LongRunning);
+                Thread.Sleep(500);
+                Task<Command> pedido = Task.Factory.StartNew(() => CommandsHelper.GetCommand("ListaValores.ObtenerPorCampo"), TaskCreationOptions.LongRunning);
+                Thread.Sleep(200);
+                SqlHelper.ExecuteNonQuery(bloqueo, CommandType.Text, "UNLOCK TABLES");
+                carga.Wait();
+
+                Assert.Equal("SELECT VALOR, DESCRIPCION FROM LISTA_VALORES WHERE TCAMPO = @P_TCAMPO", pedido.Result.Sql);
+            }
         }
 
         [Fact]

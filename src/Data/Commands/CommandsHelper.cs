@@ -191,6 +191,7 @@ namespace Telnotra.Data.Commands
 						if (_Provider == null)
 						{
 							string providerKey = config.Type;
+							ICommandProvider provider = null;
 
 							// Create the provider from the type named in the configuration section
 							if (!string.IsNullOrEmpty(providerKey))
@@ -203,10 +204,10 @@ namespace Telnotra.Data.Commands
 
 								// A type that does not implement ICommandProvider yields null here
 								// rather than an exception.
-								_Provider = Activator.CreateInstance(providerType, new object[] { config.Param }) as ICommandProvider;
+								provider = Activator.CreateInstance(providerType, new object[] { config.Param }) as ICommandProvider;
 							}
 
-							if (_Provider != null)
+							if (provider != null)
 							{
 								if (config.Groups != null)
 								{
@@ -215,10 +216,12 @@ namespace Telnotra.Data.Commands
 										// Groups with an empty name are skipped silently.
 										if (!String.IsNullOrEmpty(group.Name))
 										{
-											_Provider.LoadGroup(group.Name, group.ConnectionString);
+											provider.LoadGroup(group.Name, group.ConnectionString);
 										}
 									}
 								}
+								// Published only now, so no other thread finds it without its groups.
+								_Provider = provider;
 							}
 						}
 					}
