@@ -55,6 +55,27 @@ namespace Telnotra.Data.Tests
             Assert.Equal(1, Contar(3));
         }
 
+        /// <summary>
+        /// The session is killed from another connection, so the rollback or commit of dispose
+        /// fails; the connection is closed all the same.
+        /// </summary>
+        private static void DisposeFalla(TransactionWrapper wrapper)
+        {
+            DbConnection connection = wrapper.Connection;
+            SqlHelper.ExecuteNonQuery(Name, CommandType.Text, "KILL @P_Id", 0,
+                SqlProviderFactory.CreateParameter("P_Id", SqlHelper.ExecuteScalar(wrapper, CommandType.Text, "SELECT CONNECTION_ID()")));
+
+            Assert.ThrowsAny<DbException>(() => wrapper.Dispose());
+            Assert.Equal(ConnectionState.Closed, connection.State);
+        }
+
+        [Fact]
+        public void AFailedRollbackOrCommitOnDisposeStillClosesTheConnection()
+        {
+            DisposeFalla(new TransactionWrapper(Name));
+            DisposeFalla(new AutoCommitTransactionWrapper(Name));
+        }
+
         [Fact]
         public void ConnectionWrapperLeavesABorrowedOpenConnectionOpen()
         {

@@ -312,32 +312,43 @@ namespace Telnotra.Data.Wrappers
                 {
                     // Only a transaction begun by this wrapper is ended here; a borrowed one is
                     // left to its owner.
-                    if (_MustDisposeTransaction)
+                    try
                     {
-                        // Reaching dispose without an explicit Rollback commits the work,
-                        // including when an exception is leaving a using block.
-                        if (!_TransactionCommitedOrRollback)
+                        if (_MustDisposeTransaction)
                         {
-                            // If Commit throws, the transaction and connection below are not
-                            // released and the wrapper stays marked as not disposed.
-                            _Transaction.Commit();
+                            // Reaching dispose without an explicit Rollback commits the work,
+                            // including when an exception is leaving a using block.
+                            try
+                            {
+                                if (!_TransactionCommitedOrRollback)
+                                {
+                                    // If Commit throws, the transaction and connection are
+                                    // still released before the exception leaves.
+                                    _Transaction.Commit();
+                                }
+                            }
+                            finally
+                            {
+                                _Transaction.Dispose();
+                            }
                         }
-                        _Transaction.Dispose();
                     }
-
-                    bool disposed = false;
-                    // The transaction must be finished before the connection is freed, since it
-                    // runs on that connection.
-                    if (_MustCloseConnection)
+                    finally
                     {
-                        SqlProviderFactory.FreeConnection(_Connection, _MustDisposeConnection);
-                        disposed = _MustDisposeConnection;
+                        bool disposed = false;
+                        // The transaction must be finished before the connection is freed, since it
+                        // runs on that connection.
+                        if (_MustCloseConnection)
+                        {
+                            SqlProviderFactory.FreeConnection(_Connection, _MustDisposeConnection);
+                            disposed = _MustDisposeConnection;
+                        }
+                        if (!disposed && _MustDisposeConnection)
+                        {
+                            _Connection.Dispose();
+                        }
+                        _disposedValue = true;
                     }
-                    if (!disposed && _MustDisposeConnection)
-                    {
-                        _Connection.Dispose();
-                    }
-                    _disposedValue = true;
                 }
             }
         }

@@ -214,34 +214,45 @@ namespace Telnotra.Data.Wrappers
                 {
                     // Only a transaction begun by this wrapper is ended here; a borrowed one is
                     // left to its owner.
-                    if (_MustDisposeTransaction)
+                    try
                     {
-                        // Work not committed explicitly is rolled back, so an exception inside a
-                        // using block discards it.
-                        if (!_TransactionCommitedOrRollback)
+                        if (_MustDisposeTransaction)
                         {
-                            // If Rollback throws, the transaction and connection below are not
-                            // released and the wrapper stays marked as not disposed.
-                            _Transaction.Rollback();
+                            // Work not committed explicitly is rolled back, so an exception inside a
+                            // using block discards it.
+                            try
+                            {
+                                if (!_TransactionCommitedOrRollback)
+                                {
+                                    // If Rollback throws, the transaction and connection are
+                                    // still released before the exception leaves.
+                                    _Transaction.Rollback();
+                                }
+                            }
+                            finally
+                            {
+                                _Transaction.Dispose();
+                            }
                         }
-                        _Transaction.Dispose();
                     }
-
-                    bool disposed = false;
-                    // The transaction must be finished before the connection is freed, since it
-                    // runs on that connection.
-                    if (_MustCloseConnection)
+                    finally
                     {
-                        // Passing the dispose flag lets the factory dispose too, so disposed
-                        // records whether that was done.
-                        SqlProviderFactory.FreeConnection(_Connection, _MustDisposeConnection);
-                        disposed = _MustDisposeConnection;
+                        bool disposed = false;
+                        // The transaction must be finished before the connection is freed, since it
+                        // runs on that connection.
+                        if (_MustCloseConnection)
+                        {
+                            // Passing the dispose flag lets the factory dispose too, so disposed
+                            // records whether that was done.
+                            SqlProviderFactory.FreeConnection(_Connection, _MustDisposeConnection);
+                            disposed = _MustDisposeConnection;
+                        }
+                        if (!disposed && _MustDisposeConnection)
+                        {
+                            _Connection.Dispose();
+                        }
+                        _disposedValue = true;
                     }
-                    if (!disposed && _MustDisposeConnection)
-                    {
-                        _Connection.Dispose();
-                    }
-                    _disposedValue = true;
                 }
             }
         }
