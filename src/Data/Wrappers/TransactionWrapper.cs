@@ -153,7 +153,19 @@ namespace Telnotra.Data.Wrappers
 
             // Runs on the connection as set up above; the created and factory paths rely on the
             // factory having opened it.
-            _Transaction = _Connection.BeginTransaction(level);
+            try
+            {
+                _Transaction = _Connection.BeginTransaction(level);
+            }
+            catch
+            {
+                // The constructor fails, so no wrapper is left to free the connection on dispose.
+                if (_MustCloseConnection)
+                {
+                    SqlProviderFactory.FreeConnection(_Connection, _MustDisposeConnection);
+                }
+                throw;
+            }
             _MustDisposeTransaction = true;
         }
 
