@@ -57,10 +57,10 @@ namespace Telnotra.Data
 		{
 			// Credentials are masked in two passes, user first, then password. The value match
 			// stops before the next semicolon, so "uid=sa;pwd=x" becomes "user=XXXXX;password=XXXXX".
-			string session = Regex.Replace(connString, @"(?<user>user\sid|user|uid)\s*=\s*(?<name>([^;]*)(?=$|;))",
+			string masked = Regex.Replace(connString, @"(?<user>user\sid|user|uid)\s*=\s*(?<name>([^;]*)(?=$|;))",
 				"user=XXXXX", RegexOptions.IgnoreCase);
 
-			return (Regex.Replace(session, @"(?<pass>password|pwd)\s*=\s*(?<value>([^;]*)(?=$|;))",
+			return (Regex.Replace(masked, @"(?<pass>password|pwd)\s*=\s*(?<value>([^;]*)(?=$|;))",
 				"password=XXXXX", RegexOptions.IgnoreCase));
 
 		}
@@ -70,12 +70,12 @@ namespace Telnotra.Data
 		/// </summary>
 		public static string SecureConnectionStringByName(string connStringName)
 		{
-			string session = GetConnectionString(connStringName);
+			string connString = GetConnectionString(connStringName);
 
-			session = Regex.Replace(session, @"(?<user>user\sid|user|uid)\s*=\s*(?<name>([^;]*)(?=$|;))",
+			connString = Regex.Replace(connString, @"(?<user>user\sid|user|uid)\s*=\s*(?<name>([^;]*)(?=$|;))",
 				"user=XXXXX", RegexOptions.IgnoreCase);
 
-			return (Regex.Replace(session, @"(?<pass>password|pwd)\s*=\s*(?<value>([^;]*)(?=$|;))",
+			return (Regex.Replace(connString, @"(?<pass>password|pwd)\s*=\s*(?<value>([^;]*)(?=$|;))",
 				"password=XXXXX", RegexOptions.IgnoreCase));
 		}
 		#endregion

@@ -420,16 +420,16 @@ namespace Telnotra.Data.Commands
 		public uint GetUInt(ISqlWrapper wrapper, string paramName)
 		{
 			uint retValue;
-			Object session = GetValue(wrapper, paramName);
+			Object value = GetValue(wrapper, paramName);
 
-			if (Convert.IsDBNull(session))
+			if (Convert.IsDBNull(value))
 			{
 				retValue = 0;
 			}
 			else
 			{
 				// Convert.ToUInt32 throws OverflowException for negative or oversized values.
-				retValue = Convert.ToUInt32(session);
+				retValue = Convert.ToUInt32(value);
 			}
 
 			return retValue;
@@ -451,15 +451,15 @@ namespace Telnotra.Data.Commands
 		public uint GetUInt(ISqlWrapper wrapper)
 		{
 			uint retValue;
-			Object session = GetValue(wrapper);
+			Object value = GetValue(wrapper);
 
-			if (Convert.IsDBNull(session))
+			if (Convert.IsDBNull(value))
 			{
 				retValue = 0;
 			}
 			else
 			{
-				retValue = Convert.ToUInt32(session);
+				retValue = Convert.ToUInt32(value);
 			}
 
 			return retValue;
@@ -480,9 +480,9 @@ namespace Telnotra.Data.Commands
 
 		public ulong GetUInt64(ISqlWrapper wrapper, string paramName)
 		{
-			Object session = GetValue(wrapper, paramName);
+			Object value = GetValue(wrapper, paramName);
 
-			return (Convert.IsDBNull(session) ? 0 : Convert.ToUInt64(session));
+			return (Convert.IsDBNull(value) ? 0 : Convert.ToUInt64(value));
 		}
 
 		public ulong GetUInt64(string connectionString,
@@ -500,9 +500,9 @@ namespace Telnotra.Data.Commands
 
 		public ulong GetUInt64(ISqlWrapper wrapper)
 		{
-			Object session = GetValue(wrapper);
+			Object value = GetValue(wrapper);
 
-			return (Convert.IsDBNull(session) ? 0 : Convert.ToUInt64(session));
+			return (Convert.IsDBNull(value) ? 0 : Convert.ToUInt64(value));
 		}
 
 		/// <summary>
@@ -513,22 +513,22 @@ namespace Telnotra.Data.Commands
 			DbConnection connection = null, DbTransaction transaction = null)
 		{
 			uint retValue;
-			Object session = null;
+			Object value = null;
 
 			using (var wrapper = new TransactionWrapper(connectionString, connection, transaction))
 			{
-				session = GetValue(wrapper, paramName);
+				value = GetValue(wrapper, paramName);
 
 				wrapper.Commit();
 			}
 
-			if (Convert.IsDBNull(session))
+			if (Convert.IsDBNull(value))
 			{
 				retValue = 0;
 			}
 			else
 			{
-				retValue = Convert.ToUInt32(session);
+				retValue = Convert.ToUInt32(value);
 			}
 
 			return (retValue);

@@ -45,17 +45,17 @@ namespace Telnotra.Data.Commands
                 GetCurrentProvider();
             }
 
-            Command session = _Provider.CreateCommand(name, sql, type);
+            Command command = _Provider.CreateCommand(name, sql, type);
 
             // A null result from the provider is turned into ArgumentException carrying the
             // command name.
-            if (session == null)
+            if (command == null)
             {
                 throw new ArgumentException(
                     string.Format("No ha sido posible crear el comando bajo el nombre \"{0}\".", name), name);
             }
 
-            return (session);
+            return (command);
         }
         /// <summary>
         /// Creates a database command and adds it to the provider.
@@ -72,15 +72,15 @@ namespace Telnotra.Data.Commands
                 GetCurrentProvider();
             }
 
-            Command session = _Provider.CreateCommand(name, sql, cursors, type);
+            Command command = _Provider.CreateCommand(name, sql, cursors, type);
 
-            if (session == null)
+            if (command == null)
             {
                 throw new ArgumentException(
                     String.Format("No ha sido posible crear el comando bajo el nombre \"{0}\".", name), name);
             }
 
-            return (session);
+            return (command);
         }
         #endregion
 
@@ -97,15 +97,15 @@ namespace Telnotra.Data.Commands
                 GetCurrentProvider();
             }
 
-            Command session = _Provider.GetCommand(name);
+            Command command = _Provider.GetCommand(name);
 
-            if (session == null)
+            if (command == null)
             {
                 throw new ArgumentException(
                     string.Format("No se ha encontrado un comando con registrado bajo el nombre \"{0}\".", name), name);
             }
 
-            return (session);
+            return (command);
         }
 
         public static Command GetCommand(string name, params Object[] args)
@@ -115,15 +115,15 @@ namespace Telnotra.Data.Commands
                 GetCurrentProvider();
             }
 
-            Command session = _Provider.GetCommand(name, args);
+            Command command = _Provider.GetCommand(name, args);
 
-            if (session == null)
+            if (command == null)
             {
                 throw new ArgumentException(
                     string.Format("No se ha encontrado un comando con registrado bajo el nombre \"{0}\".", name), name);
             }
 
-            return (session);
+            return (command);
         }
 
         /// <summary>
