@@ -302,7 +302,7 @@ namespace Telnotra.Data
         /// </summary>
         public static int ExecuteNonQuery(string connectionStringName, Command command)
         {
-            int num;
+            int rowsAffected;
             try
             {
                 if (_Helper == null)
@@ -311,103 +311,103 @@ namespace Telnotra.Data
                 }
                 // The result is stored in a local and returned after the try block, so the return
                 // itself is never wrapped.
-                num = _Helper.ExecuteNonQuery(connectionStringName, command);
+                rowsAffected = _Helper.ExecuteNonQuery(connectionStringName, command);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, connectionStringName, command);
             }
-            return num;
+            return rowsAffected;
         }
 
         public static int ExecuteNonQuery(string connectionStringName, CommandType commandType, string commandText, int commandTimeout = 0)
         {
-            int num;
+            int rowsAffected;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                num = _Helper.ExecuteNonQuery(connectionStringName, commandType, commandText, commandTimeout);
+                rowsAffected = _Helper.ExecuteNonQuery(connectionStringName, commandType, commandText, commandTimeout);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, connectionStringName, commandText, commandType);
             }
-            return num;
+            return rowsAffected;
         }
 
         public static int ExecuteNonQuery(string connectionStringName, CommandType commandType, string commandText, int commandTimeout = 0, params DbParameter[] commandParameters)
         {
-            int num;
+            int rowsAffected;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                num = _Helper.ExecuteNonQuery(connectionStringName, commandType, commandText, commandTimeout, commandParameters);
+                rowsAffected = _Helper.ExecuteNonQuery(connectionStringName, commandType, commandText, commandTimeout, commandParameters);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, connectionStringName, commandText, commandType, commandParameters);
             }
-            return num;
+            return rowsAffected;
         }
 
         public static int ExecuteNonQuery(DbConnection connection, Command command)
         {
-            int num;
+            int rowsAffected;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                num = _Helper.ExecuteNonQuery(connection, command);
+                rowsAffected = _Helper.ExecuteNonQuery(connection, command);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, connection, command);
             }
-            return num;
+            return rowsAffected;
         }
 
         public static int ExecuteNonQuery(DbConnection connection, CommandType commandType, string commandText, int commandTimeout = 0)
         {
-            int num;
+            int rowsAffected;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                num = _Helper.ExecuteNonQuery(connection, commandType, commandText, commandTimeout);
+                rowsAffected = _Helper.ExecuteNonQuery(connection, commandType, commandText, commandTimeout);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, connection, commandText, commandType);
             }
-            return num;
+            return rowsAffected;
         }
 
         public static int ExecuteNonQuery(DbConnection connection, CommandType commandType, string commandText, int commandTimeout = 0, params DbParameter[] commandParameters)
         {
-            int num;
+            int rowsAffected;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                num = _Helper.ExecuteNonQuery(connection, commandType, commandText, commandTimeout, commandParameters);
+                rowsAffected = _Helper.ExecuteNonQuery(connection, commandType, commandText, commandTimeout, commandParameters);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, connection, commandText, commandType, commandParameters);
             }
-            return num;
+            return rowsAffected;
         }
 
         /// <summary>
@@ -416,110 +416,110 @@ namespace Telnotra.Data
         /// </summary>
         public static int ExecuteNonQuery(DbTransaction transaction, Command command)
         {
-            int num;
+            int rowsAffected;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                num = _Helper.ExecuteNonQuery(transaction, command);
+                rowsAffected = _Helper.ExecuteNonQuery(transaction, command);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, transaction.Connection, command);
             }
-            return num;
+            return rowsAffected;
         }
 
         public static int ExecuteNonQuery(DbTransaction transaction, CommandType commandType, string commandText, int commandTimeout = 0)
         {
-            int num;
+            int rowsAffected;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                num = _Helper.ExecuteNonQuery(transaction, commandType, commandText, commandTimeout);
+                rowsAffected = _Helper.ExecuteNonQuery(transaction, commandType, commandText, commandTimeout);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, transaction.Connection, commandText, commandType);
             }
-            return num;
+            return rowsAffected;
         }
 
         public static int ExecuteNonQuery(DbTransaction transaction, CommandType commandType, string commandText, int commandTimeout = 0, params DbParameter[] commandParameters)
         {
-            int num;
+            int rowsAffected;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                num = _Helper.ExecuteNonQuery(transaction, commandType, commandText, commandTimeout, commandParameters);
+                rowsAffected = _Helper.ExecuteNonQuery(transaction, commandType, commandText, commandTimeout, commandParameters);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, transaction.Connection, commandText, commandType, commandParameters);
             }
-            return num;
+            return rowsAffected;
         }
 
         public static int ExecuteNonQuery(ISqlWrapper wrapper, Command command)
         {
-            int num;
+            int rowsAffected;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                num = _Helper.ExecuteNonQuery(wrapper, command);
+                rowsAffected = _Helper.ExecuteNonQuery(wrapper, command);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, wrapper, command);
             }
-            return num;
+            return rowsAffected;
         }
 
         public static int ExecuteNonQuery(ISqlWrapper wrapper, CommandType commandType, string commandText, int commandTimeout = 0)
         {
-            int num;
+            int rowsAffected;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                num = _Helper.ExecuteNonQuery(wrapper, commandType, commandText, commandTimeout);
+                rowsAffected = _Helper.ExecuteNonQuery(wrapper, commandType, commandText, commandTimeout);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, wrapper, commandText, commandType);
             }
-            return num;
+            return rowsAffected;
         }
 
         public static int ExecuteNonQuery(ISqlWrapper wrapper, CommandType commandType, string commandText, int commandTimeout = 0, params DbParameter[] commandParameters)
         {
-            int num;
+            int rowsAffected;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                num = _Helper.ExecuteNonQuery(wrapper, commandType, commandText, commandTimeout, commandParameters);
+                rowsAffected = _Helper.ExecuteNonQuery(wrapper, commandType, commandText, commandTimeout, commandParameters);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, wrapper, commandText, commandType, commandParameters);
             }
-            return num;
+            return rowsAffected;
         }
 
         /// <summary>
@@ -552,14 +552,14 @@ namespace Telnotra.Data
         /// </summary>
         public static object ExecuteReader(string connectionStringName, Command command, Type type)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteReader(connectionStringName, command, type);
+                result = _Helper.ExecuteReader(connectionStringName, command, type);
             }
             catch (Exception exception)
             {
@@ -567,7 +567,7 @@ namespace Telnotra.Data
                 // target type is not included in the exception.
                 throw new TelnotraDataException(exception, connectionStringName, command);
             }
-            return obj;
+            return result;
         }
 
         public static DbDataReader ExecuteReader(string connectionStringName, CommandType commandType, string commandText, int commandTimeout = 0)
@@ -630,20 +630,20 @@ namespace Telnotra.Data
         /// </summary>
         public static object ExecuteReader(DbConnection connection, Command command, Type type)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteReader(connection, command, type);
+                result = _Helper.ExecuteReader(connection, command, type);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, connection, command);
             }
-            return obj;
+            return result;
         }
 
         public static DbDataReader ExecuteReader(DbConnection connection, CommandType commandType, string commandText, int commandTimeout = 0)
@@ -706,20 +706,20 @@ namespace Telnotra.Data
         /// </summary>
         public static object ExecuteReader(DbTransaction transaction, Command command, Type type)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteReader(transaction, command, type);
+                result = _Helper.ExecuteReader(transaction, command, type);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, transaction.Connection, command);
             }
-            return obj;
+            return result;
         }
 
         public static DbDataReader ExecuteReader(DbTransaction transaction, CommandType commandType, string commandText, int commandTimeout = 0)
@@ -778,20 +778,20 @@ namespace Telnotra.Data
 
         public static object ExecuteReader(ISqlWrapper wrapper, Command command, Type type)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteReader(wrapper, command, type);
+                result = _Helper.ExecuteReader(wrapper, command, type);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, wrapper, command);
             }
-            return obj;
+            return result;
         }
 
         public static DbDataReader ExecuteReader(ISqlWrapper wrapper, CommandType commandType, string commandText, int commandTimeout = 0)
@@ -836,218 +836,218 @@ namespace Telnotra.Data
         /// </summary>
         public static object ExecuteScalar(string connectionStringName, Command command)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteScalar(connectionStringName, command);
+                result = _Helper.ExecuteScalar(connectionStringName, command);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, connectionStringName, command);
             }
-            return obj;
+            return result;
         }
 
         public static object ExecuteScalar(string connectionStringName, CommandType commandType, string commandText, int commandTimeout = 0)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteScalar(connectionStringName, commandType, commandText, commandTimeout);
+                result = _Helper.ExecuteScalar(connectionStringName, commandType, commandText, commandTimeout);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, connectionStringName, commandText, commandType);
             }
-            return obj;
+            return result;
         }
 
         public static object ExecuteScalar(string connectionStringName, CommandType commandType, string commandText, int commandTimeout = 0, params DbParameter[] commandParameters)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteScalar(connectionStringName, commandType, commandText, commandTimeout, commandParameters);
+                result = _Helper.ExecuteScalar(connectionStringName, commandType, commandText, commandTimeout, commandParameters);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, connectionStringName, commandText, commandType, commandParameters);
             }
-            return obj;
+            return result;
         }
 
         public static object ExecuteScalar(DbConnection connection, Command command)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteScalar(connection, command);
+                result = _Helper.ExecuteScalar(connection, command);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, connection, command);
             }
-            return obj;
+            return result;
         }
 
         public static object ExecuteScalar(DbConnection connection, CommandType commandType, string commandText, int commandTimeout = 0)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteScalar(connection, commandType, commandText, commandTimeout);
+                result = _Helper.ExecuteScalar(connection, commandType, commandText, commandTimeout);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, connection, commandText, commandType);
             }
-            return obj;
+            return result;
         }
 
         public static object ExecuteScalar(DbConnection connection, CommandType commandType, string commandText, int commandTimeout = 0, params DbParameter[] commandParameters)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteScalar(connection, commandType, commandText, commandTimeout, commandParameters);
+                result = _Helper.ExecuteScalar(connection, commandType, commandText, commandTimeout, commandParameters);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, connection, commandText, commandType, commandParameters);
             }
-            return obj;
+            return result;
         }
 
         public static object ExecuteScalar(DbTransaction transaction, Command command)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteScalar(transaction, command);
+                result = _Helper.ExecuteScalar(transaction, command);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, transaction.Connection, command);
             }
-            return obj;
+            return result;
         }
 
         public static object ExecuteScalar(DbTransaction transaction, CommandType commandType, string commandText, int commandTimeout = 0)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteScalar(transaction, commandType, commandText, commandTimeout);
+                result = _Helper.ExecuteScalar(transaction, commandType, commandText, commandTimeout);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, transaction.Connection, commandText, commandType);
             }
-            return obj;
+            return result;
         }
 
         public static object ExecuteScalar(DbTransaction transaction, CommandType commandType, string commandText, int commandTimeout = 0, params DbParameter[] commandParameters)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteScalar(transaction, commandType, commandText, commandTimeout, commandParameters);
+                result = _Helper.ExecuteScalar(transaction, commandType, commandText, commandTimeout, commandParameters);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, transaction.Connection, commandText, commandType, commandParameters);
             }
-            return obj;
+            return result;
         }
 
         public static object ExecuteScalar(ISqlWrapper wrapper, Command command)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteScalar(wrapper, command);
+                result = _Helper.ExecuteScalar(wrapper, command);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, wrapper, command);
             }
-            return obj;
+            return result;
         }
 
         public static object ExecuteScalar(ISqlWrapper wrapper, CommandType commandType, string commandText, int commandTimeout = 0)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteScalar(wrapper, commandType, commandText, commandTimeout);
+                result = _Helper.ExecuteScalar(wrapper, commandType, commandText, commandTimeout);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, wrapper, commandText, commandType);
             }
-            return obj;
+            return result;
         }
 
         public static object ExecuteScalar(ISqlWrapper wrapper, CommandType commandType, string commandText, int commandTimeout = 0, params DbParameter[] commandParameters)
         {
-            object obj;
+            object result;
             try
             {
                 if (_Helper == null)
                 {
                     GetCurrentHelper();
                 }
-                obj = _Helper.ExecuteScalar(wrapper, commandType, commandText, commandTimeout, commandParameters);
+                result = _Helper.ExecuteScalar(wrapper, commandType, commandText, commandTimeout, commandParameters);
             }
             catch (Exception exception)
             {
                 throw new TelnotraDataException(exception, wrapper, commandText, commandType, commandParameters);
             }
-            return obj;
+            return result;
         }
 
         /// <summary>
