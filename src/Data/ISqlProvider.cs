@@ -35,7 +35,7 @@ namespace Telnotra.Data
     }
 
     /// <summary>
-    /// Not referenced by the shown wrappers, which track ownership with their own flags.
+    /// Not referenced by the wrappers, which track ownership with their own flags.
     /// </summary>
     public enum SqlConnectionOwnership
     {

@@ -153,7 +153,7 @@ namespace Telnotra.Data.Wrappers
                         SqlProviderFactory.FreeConnection(_Connection, _MustDisposeConnection);
                         disposed = _MustDisposeConnection;
                     }
-                    // Covers a connection to be disposed that was not marked for closing; no shown
+                    // Covers a connection to be disposed that was not marked for closing; no
                     // path sets the flags that way, but the guard keeps a double Dispose from
                     // happening.
                     if (!disposed && _MustDisposeConnection)
